@@ -63,6 +63,15 @@ namespace WPFExcelReport
 
             setWBDATINV.Merge(tbWBMOVEMENT);
 
+            tbWBDATINV = new System.Data.DataTable("WBDATINV");
+            tbWBDATINV.Columns.Add("INVDATE", typeof(string));
+            tbWBDATINV.Columns.Add("WBBLO", typeof(string));
+            tbWBDATINV.Columns.Add("ARTICLE", typeof(string));
+            tbWBDATINV.Columns.Add("WBBDPART", typeof(string));
+            tbWBDATINV.Columns.Add("INVPCNUM", typeof(int));
+            tbWBDATINV.Columns.Add("INVQTYMTR", typeof(double));
+            setWBDATINV.Merge(tbWBDATINV);
+
         }
         
         public WBGMOVData(Dictionary<string, System.Object> DicGlobalPara)
@@ -209,7 +218,7 @@ ORDER BY ARTICLE,WBEWBUCHDAT, WBEWBELEG";
                         drTemp[strFieldNameTemp] = strResult2;
 
 
-                        BalanceQty(drTemp);
+                        BalanceQty(drTemp, type);
                     }
 
                     dsQuery.AcceptChanges();
@@ -302,7 +311,7 @@ ORDER BY ARTICLE,WBEWBUCHDAT, WBEWBELEG";
                     tmpWBInventory.LastPcNum = tmpWBInventory.LastPcNum + (int)dlTotalPcNum;
                 }
 
-                dwWBBEW["ENDQTY"] = Math.Round(tmpWBInventory.lastQtyMtr);
+                dwWBBEW["ENDQTY"] = Math.Round(tmpWBInventory.lastQtyMtr, 2);
                 dwWBBEW["ENDPCNUM"] = tmpWBInventory.LastPcNum;
             }
             catch (Exception e)
@@ -545,7 +554,7 @@ ORDER BY  ARTICLE";
                 LoadINVQty();
                 tbWBDATINV = setWBDATINV.Tables["WBDATINV"];
                 EventDispatcher.Instance.RaiseStatus("装载出入库记录", StatusEventType.Busy);
-                dsRawData = GetRawData(dwUI);
+                dsRawData = GetRawData(dwUI, type);
                 EventDispatcher.Instance.RaiseStatus("计算结存", StatusEventType.Busy);
                 result.Merge(dsRawData);
                 EventDispatcher.Instance.RaiseStatus("保存结存表", StatusEventType.Busy);

@@ -1,0 +1,9 @@
+namespace WPFExcelReport
+{
+    /// <summary>
+    /// 出入库记录
+    /// </summary>
+    public class WBMOVEMENT
+    {
+    }
+}

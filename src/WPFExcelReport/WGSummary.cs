@@ -1,0 +1,9 @@
+namespace WPFExcelReport
+{
+    /// <summary>
+    /// 汇总
+    /// </summary>
+    public class WGSummary
+    {
+    }
+}
