@@ -75,9 +75,9 @@ namespace WPFExcelReport
         }
         
         public WBGMOVData(Dictionary<string, System.Object> DicGlobalPara)
-            : base(DicGlobalPara)
+            : this()
         {
-
+            OracleDB = (OracleConnection)DicGlobalPara["OracleDB"];
         }
         private void BuildTrisList()
         {
@@ -271,7 +271,7 @@ ORDER BY ARTICLE,WBEWBUCHDAT, WBEWBELEG";
                 //尝试获取昨日结存
                 IEnumerable<WBInventory> ListWBInventoryQuery =
                 from wbinv in ListWBInventory.Cast<WBInventory>()
-                           where  wbinv.INVDATE == LASTINVDATE && wbinv.Article == ARTICLE && wbinv.WBBDPART == WBBDPART
+                           where  wbinv.INVDATE == LASTINVDATE && wbinv.WBBLO.Trim() == WBEWLO && wbinv.Article == ARTICLE && wbinv.WBBDPART == WBBDPART
                 select wbinv;
 
                 foreach (WBInventory wbinv in ListWBInventoryQuery)
@@ -613,6 +613,7 @@ A.ICCWBBBESCHICH,A.ICCWBBDPART ";
                     ListWBMOVEMENT = new List<WBMOVEMENT>();
                     //纳入出入库单
                     tbWBMOVEMENT = setWBDATINV.Tables["ICC_WBMOVSUM"];
+                    tbWBMOVEMENT.Clear();
                     foreach (DataRow drTemp in dtTemp.Rows)
                     {
 

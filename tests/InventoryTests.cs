@@ -9,10 +9,11 @@ namespace WPFExcelReport.Tests
     {
         private const string fileWBDATINV = @"C:\intex.w\Report\Warehouse\WBDATINV.xml";
 
-        //现有库存: K1001 3匹 (100, 100, 60.35米), K2002 1匹50米
+        //现有库存: HL K1001 3匹 (100, 100, 60.35米), K2002 1匹50米; KL K1001 1匹20米, 没有出入库
         private const string Stock = @"INSERT INTO WBBST VALUES
 ('S1','R','HL','K1001','WHITE','001','P1',100000),('S2','R','HL','K1001','WHITE','001','P1',100000),
-('S3','R','HL','K1001','WHITE','001','P1',60350),('S4','R','HL','K2002','BLUE','002','P1',50000)";
+('S3','R','HL','K1001','WHITE','001','P1',60350),('S4','R','HL','K2002','BLUE','002','P1',50000),
+('S5','R','KL','K1001','WHITE','001','P1',20000)";
 
         //31 不在 TrisInclude (01;10;11;13) 中
         private const string Movements = @"INSERT INTO WBBEW VALUES
@@ -26,8 +27,7 @@ namespace WPFExcelReport.Tests
 
         private static WBGMOVData Data(bool flagRegenerateLastMonthData)
         {
-            WBGMOVData data = new WBGMOVData();
-            data.OracleDB = IntexDb.Create(Stock, Movements);
+            WBGMOVData data = WBGMOVDataTests.Data(Stock, Movements);
             data.flagRegenerateLastMonthData = flagRegenerateLastMonthData;
             return data;
         }
@@ -58,7 +58,8 @@ namespace WPFExcelReport.Tests
                 "K1001-WHITE-001 13 产品录入 200 2 100 1",
                 "K2002-BLUE-002 01 净长 50 1 0 0",
             }, Balances(Data(true).BuildWBBST(dwUI, "Sun")));
-            Assert.Equal(new[] { "20261130 HL K1001-WHITE-001 P1 1 100", "20261130 HL K2002-BLUE-002 P1 0 0" }, Inventory());
+            Assert.Equal(new[] { "20261130 HL K1001-WHITE-001 P1 1 100", "20261130 KL K1001-WHITE-001 P1 1 20",
+                "20261130 HL K2002-BLUE-002 P1 0 0" }, Inventory());
 
             //读上次结存, 向前计算
             Assert.Equal(new[]

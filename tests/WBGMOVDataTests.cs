@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Xunit;
@@ -29,11 +30,16 @@ namespace WPFExcelReport.Tests
             return dtUI.Rows.Add(start, end, end, "20261130");
         }
 
+        public static WBGMOVData Data(params string[] inserts)
+        {
+            Dictionary<string, object> DicGlobalPara = new Dictionary<string, object>();
+            DicGlobalPara["OracleDB"] = IntexDb.Create(inserts);
+            return new WBGMOVData(DicGlobalPara);
+        }
+
         public static DataTable Build(params string[] inserts)
         {
-            WBGMOVData data = new WBGMOVData();
-            data.OracleDB = IntexDb.Create(inserts);
-            return data.BuildWBBST(UI("20261201", "20261210")).Tables["ICC_WBMOV"];
+            return Data(inserts).BuildWBBST(UI("20261201", "20261210")).Tables["ICC_WBMOV"];
         }
 
         //每行: 类型 期初米数/匹数 期末米数/匹数
@@ -56,6 +62,17 @@ namespace WPFExcelReport.Tests
                 "K2002-BLUE-002 IN 100 2 130 3",
             }, Balances(dtResult));
             Assert.Equal("K1-12-1", dtResult.Rows[0]["ORDERNO"]);
+        }
+
+        [Fact]
+        public void BuildWBBST_SecondQueryStartsFromItsOwnStock()
+        {
+            //同一对象再查 12/06 起: 12/05 没有结存, K2002 从 0 开始, 不用上次查询的 11/30 结存
+            WBGMOVData data = Data(Stock, @"INSERT INTO ICC_WBMOV VALUES
+(20261206,'IN ','R','10',1,'K2002','BLUE','002','F02','P1','C01','WEAVE','','K','K1','0014','001',30000)");
+            data.BuildWBBST(UI("20261201", "20261210"));
+
+            Assert.Equal(new[] { "K2002-BLUE-002 IN 0 0 30 1" }, Balances(data.BuildWBBST(UI("20261206", "20261210")).Tables["ICC_WBMOV"]));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using ReflectionStudio.Core.Events;
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.OracleClient;
 using System.Globalization;
@@ -16,10 +15,6 @@ namespace WPFExcelReport
 
         #region Constructor
         public BaseFunction() { }
-        public BaseFunction(Dictionary<string, object> DicGlobalPara)
-        {
-            OracleDB = (OracleConnection)DicGlobalPara["OracleDB"];
-        }
         #endregion
 
         /// <summary> 

@@ -41,7 +41,14 @@ namespace WPFExcelReport
         {
             IRow dwRow = sheet.GetRow(row - 1) ?? sheet.CreateRow(row - 1);
             ICell cell = dwRow.GetCell(col - 1) ?? dwRow.CreateCell(col - 1);
-            cell.SetCellValue(value);
+            if (flagFormula)
+            {
+                cell.SetCellFormula(value);
+            }
+            else
+            {
+                cell.SetCellValue(value);
+            }
         }
 
         public void Save(string fileType)
