@@ -85,63 +85,63 @@ namespace WPFExcelReport
             TrisType tris = null;
             TrisInclude = "01;10;11;13;"; 
             tris = new TrisType("01","+", "净长");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("10", "+", "货物收入");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("11", "+", "货物收入");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("12", "-", "销售返回");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("13", "+", "产品录入");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("20", "-", "货物发出");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("21", "+", "货物进入");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("26", "-", "旧布卷减少");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("27", "+", "新布卷增加");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("31", "-", "发货");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("32", "+", "退货");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("36", "-", "生产消耗");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("40", "-", "等级修改减少");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("41", "-", "等级修改增加");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("42", "+", "库存修正减少");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("43", "+", "库存修正增加");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("48", "-", "生产差异-");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("49", "+", "生产差异+");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("51", "+", "消耗差异");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("61", "-", "留位");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("62", "+", "取消留位");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("64", "+", "留位剪布");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("65", "+", "锁定");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("66", "+", "解锁");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("69", "+", "其他修正");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("80", "+", "发票数量");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("88", "-", "价值更改-");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("89", "+", "价值更改");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
             tris = new TrisType("IN", "+", "系统自动调节");
-            ListTris.Add((object)tris);
+            ListTris.Add(tris);
         }
         public DataSet GetRawData(DataRow dwABPOS, string type = "Sun")
         {
@@ -355,7 +355,7 @@ ORDER BY ARTICLE,WBEWBUCHDAT, WBEWBELEG";
                     if (tbWBDATINV != null)
                     {
                         IEnumerable<DataRow> query1 =
-                        from dwTemp1 in tbWBDATINV.AsEnumerable().Cast<DataRow>()
+                        from dwTemp1 in tbWBDATINV.AsEnumerable()
                         where dwTemp1["INVDATE"].ToString() == LASTINVDATE 
                         select dwTemp1;
 
@@ -446,7 +446,7 @@ ORDER BY  ARTICLE";
             {
                 flag = false;
                 IEnumerable<DataRow> query1 =
-                from dwInv in tbWBDATINV.AsEnumerable().Cast<DataRow>()
+                from dwInv in tbWBDATINV.AsEnumerable()
                 where
                 dwInv["INVDATE"].ToString() == this.InvDate
                 && dwInv["ARTICLE"].ToString() == wbinv.Article
@@ -500,7 +500,7 @@ ORDER BY  ARTICLE";
             {
                 flag = false;
                 IEnumerable<DataRow> query1 =
-                from dwInv in tbWBDATINV.AsEnumerable().Cast<DataRow>()
+                from dwInv in tbWBDATINV.AsEnumerable()
                 where
                 dwInv["INVDATE"].ToString() == wbinv.INVDATE
                 && dwInv["ARTICLE"].ToString() == wbinv.Article
