@@ -147,8 +147,6 @@ namespace WPFExcelReport
         {
             DataSet dsResult = new DataSet();
             DataSet dsQuery = new DataSet();
-            DataSet dsItem = new DataSet();
-            DataSet ds = new DataSet();
             DataTable dtTemp = null;
             string strFieldNameTemp;
             var StartDate = dwABPOS["WBSRTDATE"].ToString().Trim();
@@ -184,24 +182,6 @@ ORDER BY ARTICLE,WBEWBUCHDAT, WBEWBELEG";
                     dtTemp = dsQuery.Tables[0];
                     dtTemp.TableName = "WBBEW";
                     SetDefault(dtTemp);
-
-                    string strTemp = "";
-                    decimal dlWBEWMTR = 0;
-                    decimal dlSTARTQTY = 0;
-                    decimal dlENDQTY = 0;
-                    string strARTICLE = "";
-                    string strWBBBESCHICH = "";
-                    string strWBBLO = "";
-
-                    double SUM_WBEWMTR = 0;
-                    double tmpMTR = 0;
-                    double SUM_WBEWMTRR = 0;
-
-                    string tmpLO = "";
-                    double SUM_WBEWMTR_LO = 0;
-                    double SUM_WBEWMTRRR_LO = 0;
-                    double SUM_WBEWMTRR_LO = 0;
-
 
                     foreach (DataRow drTemp in dtTemp.Rows)
                     {
@@ -257,12 +237,7 @@ ORDER BY ARTICLE,WBEWBUCHDAT, WBEWBELEG";
             string ARTICLE = dwWBBEW["ARTICLE"].ToString().Trim();
             string WBEWLO = dwWBBEW["WBEWLO"].ToString().Trim();
             string WBBDPART = dwWBBEW["WBBDPART"].ToString().Trim();
-            double avgprice = 0;
-            double NETTP = 0;
-            double STARTQTY = 0;
             double WBEWMTR = 0;
-            double dlWBEWMTR = 0;
-            int PcNum = 0;
             double dlTotalPcNum = 0;
             WBInventory tmpWBInventory = null;
             try
@@ -340,7 +315,6 @@ ORDER BY ARTICLE,WBEWBUCHDAT, WBEWBELEG";
                     {
                         foreach (DataRow item in ds.Tables["WBDATINV"].Rows)
                         {
-                            dwTemp = item;
                             dwTemp = tbWBDATINV.NewRow();
                             dwTemp.ItemArray = item.ItemArray;
                             tbWBDATINV.Rows.Add(dwTemp);
@@ -362,13 +336,11 @@ ORDER BY ARTICLE,WBEWBUCHDAT, WBEWBELEG";
                         List<DataRow> drs1 = new List<DataRow>();
                         foreach (DataRow drwTemp in query1)
                         {
-                            dwTemp = drwTemp;
-                            drs1.Add(dwTemp);
+                            drs1.Add(drwTemp);
                         }
                         foreach (DataRow drwTemp in drs1)
                         {
-                            dwTemp = drwTemp;
-                            dwTemp.Delete();
+                            drwTemp.Delete();
                         }
                         tbWBDATINV.AcceptChanges();
                     }
@@ -577,8 +549,6 @@ ORDER BY  ARTICLE";
         {
             DataSet dsResult = new DataSet();
             DataSet dsQuery = new DataSet();
-            DataSet dsItem = new DataSet();
-            DataSet ds = new DataSet();
             DataTable dtTemp = null;
             string strFieldNameTemp;
             var StartDate = dwABPOS["WBSRTDATE"].ToString().Trim();
@@ -609,7 +579,6 @@ A.ICCWBBBESCHICH,A.ICCWBBDPART ";
                     SetDefault(dtTemp);
                     strFieldNameTemp = "";
                     dwTemp = null;
-                    List<DataRow> drs = new List<DataRow>();
                     ListWBMOVEMENT = new List<WBMOVEMENT>();
                     //纳入出入库单
                     tbWBMOVEMENT = setWBDATINV.Tables["ICC_WBMOVSUM"];
@@ -669,10 +638,7 @@ A.ICCWBBBESCHICH,A.ICCWBBDPART ";
 
             DataSet dsResult = new DataSet();
             DataSet dsQuery = new DataSet();
-            DataSet dsItem = new DataSet();
-            DataSet ds = new DataSet();
             DataTable dtTemp = null;
-            string strFieldNameTemp;
             var StartDate = dwABPOS["WBSRTDATE"].ToString().Trim();
             var EndDate = dwABPOS["WBENTDATE"].ToString().Trim();
             try
@@ -725,7 +691,6 @@ ORDER BY 6,7,8,1,2 ";
                     dtTemp.TableName = "ICC_WBMOV";
                     SetDefault(dtTemp);
                     string strTemp = "";
-                    List<DataRow> drs = new List<DataRow>();
                     foreach (DataRow drTemp in dtTemp.Rows)
                     {
                         strTemp = "ARTICLE";
@@ -777,8 +742,6 @@ ORDER BY 6,7,8,1,2 ";
             double OUTMTR;
             int OUTPCNUM;
             double ADJMTR;
-            int ENDPCNUM;
-            DataTable dtTemp = null;
             WBInventory tmpWBInventory = null;
             try
             {
@@ -801,8 +764,6 @@ ORDER BY 6,7,8,1,2 ";
                 OUTMTR = Math.Round(Convert.ToDouble(dwICC_WBMOV["OUTMTR"].ToString()), 1);
                 OUTPCNUM = Convert.ToInt16(dwICC_WBMOV["OUTPCNUM"].ToString());
                 ADJMTR = Math.Round(Convert.ToDouble(dwICC_WBMOV["ADJMTR"].ToString()), 1);
-                double lastQtyMtr = 0;
-                int lastPcNum = 0;
 
                 tmpWBInventory = null;
                 //先读取前日结存余量
