@@ -395,10 +395,10 @@ ORDER BY  ARTICLE";
                         string strARTICLE = drTemp["ARTICLE"].ToString();
                         string strWBBDPART = drTemp["WBBDPART"].ToString();
                         string strWBBLO = drTemp["WBBLO"].ToString();
-                        string strWBBBESCHICH = drTemp["INVDATE"].ToString();
+                        string strINVDATE = drTemp["INVDATE"].ToString();
                         double QTY = Math.Round(Convert.ToDouble(drTemp["INVQTYMTR"].ToString()), 2);
                         int PcNum = Convert.ToInt16(drTemp["INVPCNUM"].ToString());
-                        var tmpWBINV = new WBInventory(strWBBBESCHICH, strWBBLO, strARTICLE, strWBBDPART, PcNum, QTY);
+                        var tmpWBINV = new WBInventory(strINVDATE, strWBBLO, strARTICLE, strWBBDPART, PcNum, QTY);
                         ListWBInventory.Add(tmpWBINV);
                     }
                 }
